@@ -20,6 +20,7 @@ public class NewMicCode : MonoBehaviour
     private float[] pcmDataBuffer; 
     private int writePosition; 
     private int readPosition; 
+    private int clipWritePosition;
     private int bufferSizeSamples;
     private bool isRecording = false; 
     private string micDeviceName;
@@ -80,6 +81,14 @@ public class NewMicCode : MonoBehaviour
     }
     void Update()
     {
+        if (!isRecording) return;
+        // The samples received since the last frame go into the clip where the last frame stopped,
+        // in two segments where they cross the clip's end.
+        int received = (writePosition - readPosition + bufferSizeSamples) % bufferSizeSamples;
+        int firstSegment = Mathf.Min(received, micPlaybackClip.samples - clipWritePosition);
+        ProcessAndWriteSegment(firstSegment, clipWritePosition);
+        ProcessAndWriteSegment(received - firstSegment, 0);
+        clipWritePosition = (clipWritePosition + received) % micPlaybackClip.samples;
     }
     private void ProcessAndWriteSegment(int segmentSize, int clipOffset)
     {
