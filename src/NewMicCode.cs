@@ -179,7 +179,8 @@ public class NewMicCode : MonoBehaviour
         {
             audioSource.Stop();
         }
-        // Later chunks are dropped and OnDestroy will not end the microphone.
+        // The microphone ends here, and later chunks are dropped.
+        if (isRecording) Microphone.End(micDeviceName);
         isRecording = false;
     }
 }

@@ -206,7 +206,7 @@ public class NewMicCodeTests : EngineTest
         mic.OnAudioChunkReceived(WebPage.PutSamples(new[] { 0.5f }));
         Engine.Frame();
         Assert.Contains("WebGL Mic Error: denied", log.ToString());
-        Assert.False(source.isPlaying);
+        Assert.False(source.isPlaying || Microphone.IsRecording("Microphone"));
         Assert.Equal(new float[1], Played(1));
     }
 
